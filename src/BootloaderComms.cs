@@ -1,3 +1,5 @@
+using BootManagerGUI;
+
 /// <summary>
 /// Wraps a Comms link with the bootloader's framed packet protocol. Every request starts with STX
 /// then a command byte, and ends with a checksum of 0xFF minus the byte sum of everything after
