@@ -802,6 +802,8 @@ namespace BootManagerGUI
 
             while (cnt < timeout)
             {
+                // Mono never raises DataReceived, so the port is also read on each pass.
+                ReceiveHandler(null, null);
                 lock (m_rxBuffer)
                 {
                     if (m_rxBuffer.Count >= count)
