@@ -113,6 +113,11 @@ class Srec2Bin
         m_lowestAddress = 0xFFFFFFFF;
         m_highestAddress = 0;
         m_byteCount = 0;
+        //Gaps between records read as the fill byte
+        for (int x = 0; x < m_MemoryFile.Length; x++)
+        {
+            m_MemoryFile[x] = m_fillByte;
+        }
 
          bool srecValid = true;
          string error = "Unknown";
@@ -205,9 +210,8 @@ class Srec2Bin
         }
 
         //Begin copying the memory into it's own array
-        byteCount = m_byteCount;
-        // The copy length is the count of data bytes loaded, not highest minus lowest. Gaps or
-        // overlapping records shift the result, and overlaps add to the count.
+        // The image runs from the lowest to the highest address loaded; gaps hold the fill byte.
+        byteCount = m_byteCount > 0 ? (int)(m_highestAddress - m_lowestAddress) : 0;
         data = new byte[byteCount];
         for (int x = 0; x < byteCount; x++)
         {
@@ -334,9 +338,8 @@ class Srec2Bin
                 case CHK_ADDR:   //! get the address characters
                     if ((count_check = chk_hex(ref digit, ch)) != 0)
                     {
-                        // The cast to byte keeps only the last two hex digits. For S2/S3 records
-                        // the upper address bits are lost.
-                        address = (byte)((address << 4) + digit);
+                        // The whole address is kept: 4, 6 or 8 hex digits for S1, S2 or S3.
+                        address = (address << 4) + digit;
                         digit_count--;
 
                         if (upper_nibble != 0)

@@ -558,7 +558,7 @@ namespace BootManagerGUI
                 BinaryWriter writer = new BinaryWriter(stream);
 
                 // read until we are done or we fail too many times
-                while (currentAddress < bytesToRead)
+                while (currentAddress < m_currentTarget.EndAddress)
                 {
                     // A fresh buffer is made for each block because ReadFlash takes it by ref and
                     // that same array is written out.
@@ -579,7 +579,7 @@ namespace BootManagerGUI
                             totalRetries = 0;
 
                             // update progress
-                            int progressPercent = (int)((double)((double)currentAddress / (double)bytesToRead) * 100);
+                            int progressPercent = (int)((double)((double)(currentAddress - m_currentTarget.StartAddress) / (double)bytesToRead) * 100);
 
                             if (progressPercent <= 100)
                             {

@@ -112,6 +112,26 @@ public class DeviceTests : IClassFixture<TargetLink>
     }
 
     [Fact]
+    public void UploadReadsTheFlashOfATargetNotStartingAtZero()
+    {
+        using (TargetLink link = new TargetLink(2, true))
+        {
+            BootManager manager = link.Connect(delegate(bool connected) { });
+            Program(manager, WriteHexFile("target2.hex"));
+            string output = Path.Combine(Path.GetTempPath(), "upload2.bin");
+            manager.UploadFirmware(output);
+            TargetLink.CloseMessageBox(manager, "Firmware Upload");
+            byte[] image = File.ReadAllBytes(output);
+            Assert.Equal(63488, image.Length);
+            for (int i = 0; i < 200; i++)
+            {
+                Assert.Equal(i < 100 ? i : 0xFF, image[i]);
+            }
+            manager.Disconnect();
+        }
+    }
+
+    [Fact]
     public void RunIsAcknowledged()
     {
         BootManager manager = Connect();

@@ -73,6 +73,41 @@ public class FileReaderTests
             "S9030000FC"), 8));
     }
 
+    [Fact]
+    public void SrecReaderPlacesRecordsPast256AndFillsTheGap()
+    {
+        // 0x000-0x17F: byte i holds i & 0xFF, then a gap to 0x1A0, then 16 bytes of 0xAA
+        string[] lines = new string[26];
+        for (int record = 0; record < 24; record++)
+        {
+            int sum = 0x13 + (record * 16 >> 8) + (record * 16 & 0xFF);
+            lines[record] = string.Format("S113{0:X4}", record * 16);
+            for (int i = 0; i < 16; i++)
+            {
+                lines[record] += string.Format("{0:X2}", (record * 16 + i) & 0xFF);
+                sum += (record * 16 + i) & 0xFF;
+            }
+            lines[record] += string.Format("{0:X2}", ~sum & 0xFF);
+        }
+        lines[24] = "S11301A0AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAB";
+        lines[25] = "S9030000FC";
+
+        SrecFileReader reader = new SrecFileReader(WriteFile(".s19", lines), 64);
+        Assert.True(reader.Open());
+        MemoryStream image = new MemoryStream();
+        while (reader.HasMoreData())
+        {
+            byte[] block = reader.GetBlock();
+            image.Write(block, 0, block.Length);
+        }
+        byte[] bytes = image.ToArray();
+        Assert.Equal(0x1B0, bytes.Length);
+        for (int i = 0; i < bytes.Length; i++)
+        {
+            Assert.Equal(i < 0x180 ? i & 0xFF : i < 0x1A0 ? 0xFF : 0xAA, bytes[i]);
+        }
+    }
+
     [Theory]
     [InlineData("fw.bin", "Bin")]
     [InlineData("fw.HEX", "IntelHex")]
