@@ -140,13 +140,18 @@ namespace BootManagerGUI
             }
         }
 
+        // Shows the result of a request to the target
+        private static void ShowResult(bool replied, string text, string caption)
+        {
+            MessageBox.Show(replied ? text : "No reply from the target",
+                            caption,
+                            MessageBoxButtons.OK,
+                            replied ? MessageBoxIcon.Information : MessageBoxIcon.Exclamation);
+        }
+
         private void bPoll_Click(object sender, EventArgs e)
         {
-            bool found = m_manager.PollUnit();
-            MessageBox.Show(found ? "Target found" : "No reply from the target",
-                            "Poll",
-                            MessageBoxButtons.OK,
-                            found ? MessageBoxIcon.Information : MessageBoxIcon.Exclamation);
+            ShowResult(m_manager.PollUnit(), "Target found", "Poll");
         }
 
         private void bQuery_Click(object sender, EventArgs e)
@@ -161,11 +166,7 @@ namespace BootManagerGUI
 
         private void bRun_Click(object sender, EventArgs e)
         {
-            bool started = m_manager.RunApplication();
-            MessageBox.Show(started ? "Application started" : "No reply from the target",
-                            "Run Application",
-                            MessageBoxButtons.OK,
-                            started ? MessageBoxIcon.Information : MessageBoxIcon.Exclamation);
+            ShowResult(m_manager.RunApplication(), "Application started", "Run Application");
         }
 
         private void bSettings_Click(object sender, EventArgs e)
