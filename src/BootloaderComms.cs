@@ -203,7 +203,7 @@ class BootloaderComms
                 version = data[2];                          //Get Version
                 target = data[3];                           //Get Target
                 //Do Checsum
-                if (data[4] != (0xFF - 4 - version - target)) { valid = false; }
+                if (data[4] != (byte)(0xFF - 4 - version - target)) { valid = false; }
 
                 return valid;
             }
@@ -280,7 +280,7 @@ class BootloaderComms
     /// The length field counts the 4 address bytes plus the data. That is why data is capped at
     /// 65531, so the total fits a ushort.
     /// </summary>
-    public bool SendWritePacket(ushort address, byte[] data, int timeout)  //Writes a packet to the device, adjusts for the multiple bytes per address on PIC processors
+    public bool SendWritePacket(uint address, byte[] data, int timeout)  //Writes a packet to the device, adjusts for the multiple bytes per address on PIC processors
     {
         if (data.Length > 65531)    //Max int size = 65535 less 4 due to the protocol
         {

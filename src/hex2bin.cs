@@ -9,7 +9,7 @@ class Hex2Bin
 {
   const int MEMORY_SIZE = 1024 * 1024;      //Bytes
   /// <summary>
-  /// Only address bits 16-19 come from extended records, which caps addresses to the 1 MB buffer.
+  /// Only address bits 16-19 come from extended linear records, which caps addresses to the 1 MB buffer.
   /// </summary>
   const uint ADDRESS_MASK = 0x000F0000;     //Salient address bits 
   const int MAX_LINE_SIZE = 1024;           //Maximum length of a hexfile line in bytes
@@ -97,14 +97,13 @@ class Hex2Bin
         {
 //Read Line in and store length
             currentLine = ReadLine(BinReaderIn);
-            // Assumes a non-empty line. An empty line makes the index wrap and throws.
             lineLength = (uint)currentLine.Length - 1;
-            if (currentLine[lineLength] == '\r')  //Remove the carraige return
+            if (currentLine.Length > 0 && currentLine[lineLength] == '\r')  //Remove the carraige return
             {
                 currentLine[lineLength] = (char)0x00;
             }
 
-            if (currentLine[0] == ':')             //if have a line
+            if (currentLine.Length > 0 && currentLine[0] == ':')             //if have a line
             {
                 length = CharsToHex(currentLine, 1, 2);
                 offset = CharsToHex(currentLine, 3, 4);
@@ -120,10 +119,8 @@ class Hex2Bin
             {
                 length = 0;
                 offset = 0;
-                record_type = 0;
-                // Non-':' lines get record type 0 with a null buffer. This is only harmless while
-                // length is 0.
-                line = null;
+                // Non-':' lines, such as blank ones, get a record type that nothing processes.
+                record_type = 0xFF;
             }
             // The Intel HEX checksum is the two's complement, so the sum of all record bytes
             // including the checksum must be 0 mod 256.
@@ -144,15 +141,15 @@ class Hex2Bin
                     {
                         // The segment is shifted by 4, as in a real-mode style address. Example:
                         // segment 0x1000 gives base 0x10000.
-                        address = ((ext_addr_seg << 4) & ADDRESS_MASK) + normal_address;
+                        address = (ext_addr_seg << 4) + normal_address;
                     }
                     else 
                     { 
                         address = ((ext_addr_law << 16) & ADDRESS_MASK) + normal_address;
                     }
-                    // Records reaching the last buffer byte are reported with a message box and
+                    // Records reaching past the buffer are reported with a message box and
                     // skipped, not failed.
-                    if ((address + length) <= (MEMORY_SIZE - 1))
+                    if ((address + length) <= MEMORY_SIZE)
                      //Data doesn't lie outside memory.
                     {
                         if (address < high_water_mark)    //Track the lowest memory address
@@ -207,7 +204,7 @@ class Hex2Bin
                     { 
                         ext_addr_seg = (uint)BytesToHex(line, 0, 4);
                         value = (byte)BytesToHex(line, 0 + 4, 2);
-                        address = ((ext_addr_seg << 4) & ADDRESS_MASK);
+                        address = (ext_addr_seg << 4);
                         checksum += (byte)(ext_addr_seg >> 8);
                         checksum += (byte)(ext_addr_seg & 0xFF);
                         checksum += (byte)value;
@@ -253,6 +250,9 @@ class Hex2Bin
         fileIn.Close();
 
         if (csum_invalid == true && m_verifyChecksum)   //EARLY EXIT CONVERTER
+            return null;
+
+        if (highest_address < high_water_mark)  //No data at or above the start
             return null;
 
         //Calculate Size of new byte array

@@ -121,7 +121,7 @@ class Srec2Bin
 
          bool srecValid = true;
          string error = "Unknown";
-         byte[] lineData = new byte[80];    //Data decoded from a single record
+         byte[] lineData = new byte[256];    //Data decoded from a single record
 
 
     //Begin conversion loop
@@ -158,9 +158,8 @@ class Srec2Bin
                                         error = "Address " + load_addr.ToString("X2") + " too low";
                                         break;
                                     }
-                                    // The bound is checked against the raw address, not the
-                                    // start-offset address.
-                                    if (load_addr + (uint)index >= m_MemoryFile.Length)  //Test for too high an address
+                                    // The bound is checked against the start-offset address.
+                                    if (load_addr - startaddress + (uint)index >= m_MemoryFile.Length)  //Test for too high an address
                                     {
                                         srecValid = false;
                                         error = "Address " + load_addr.ToString("X2") + " too big";
@@ -186,13 +185,17 @@ class Srec2Bin
                             CHECK = 1;
                             break;
 
+                        // A line with no record on it, such as a lone '\r', is skipped.
+                        case 0:
+                            break;
+
                         default:
                             CHECK = 1;
                             break;
                     }
                 }
             }
-        } while (CHECK == 0 && result != 0 && srecValid != false);
+        } while (CHECK == 0 && result != 0 && srecValid != false && BinReaderIn.BaseStream.Position < BinReaderIn.BaseStream.Length);
 
 
   //Close file on completion
@@ -215,7 +218,7 @@ class Srec2Bin
         data = new byte[byteCount];
         for (int x = 0; x < byteCount; x++)
         {
-            data[x] = m_MemoryFile[(uint)m_lowestAddress + x];
+            data[x] = m_MemoryFile[(uint)(m_lowestAddress - m_startAddress) + x];
         }
         failDetails = "None";
         return true;
@@ -487,7 +490,8 @@ class Srec2Bin
             }
         }  //! while line valid
 
-        return (count_check);
+        // A record cut short before its checksum fails the line.
+        return (done == 1 || chk_state == CHK_START ? count_check : 0);
     }
 
     //***********************************************************************

@@ -405,10 +405,9 @@ namespace BootManagerGUI
                 }
 
                 // work out the flash limits
-                ushort flashAddress = (ushort)m_currentTarget.StartAddress;
+                uint flashAddress = m_currentTarget.StartAddress;
 
-                // Addresses sent to the device are 16 bits wide. Only the low 16 bits of
-                // StartAddress are used, and advancing past 0xFFFF wraps.
+                // Addresses sent to the device are 32 bits wide, as ReadFlash sends them.
                 if (m_reader.Open())
                 {
                     if (m_reader.GetTotalLength() >= m_currentTarget.Size)
@@ -442,7 +441,7 @@ namespace BootManagerGUI
                             if (m_bootloaderComms.SendWritePacket(flashAddress, data, writeTimeout))
                             {
                                 // write success
-                                flashAddress += (ushort)data.Length;
+                                flashAddress += (uint)data.Length;
                                 blockRetries = 0;
 
                                 // update progress
@@ -456,13 +455,13 @@ namespace BootManagerGUI
                         // test if we failed the write
                         if (blockRetries >= retryCounter)
                         {
-                            // the write failed so return failed
-                            return false;
+                            // the write failed: leave the status invalid and report it below
+                            break;
                         }
                     }
 
                     // write the new status information to the targets EEPROM
-                    if (!m_bootloaderComms.SendStatusWrite(true, new FileInfo(m_filename).Name, 1000))
+                    if (blockRetries < retryCounter && !m_bootloaderComms.SendStatusWrite(true, new FileInfo(m_filename).Name, 1000))
                     {
                         MessageBox.Show("Could not update EEPROM status block",
                                         "Firmware Download",
@@ -472,7 +471,7 @@ namespace BootManagerGUI
                         return false;
                     }
 
-                    programSuccess = true;
+                    programSuccess = blockRetries < retryCounter;
                 }
                 else
                 {

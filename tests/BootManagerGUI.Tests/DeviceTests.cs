@@ -87,6 +87,16 @@ public class DeviceTests : IClassFixture<TargetLink>
             Assert.DoesNotContain("write", unknown.Log);
             manager.Disconnect();
         }
+
+        // Version and target adding up past a byte
+        using (TargetLink target2 = new TargetLink(2, true, 250))
+        {
+            manager = target2.Connect(delegate(bool connected) { });
+            manager.QueryUnit(ref version, ref status, ref target, ref firmware);
+            Assert.Equal("Version 250", version);
+            Assert.Equal("PIC18F4620-I/P", target);
+            manager.Disconnect();
+        }
     }
 
     [Fact]
@@ -136,7 +146,7 @@ public class DeviceTests : IClassFixture<TargetLink>
     {
         BootManager manager = Connect();
         Assert.True(manager.RunApplication());
-        Assert.Contains("run application", m_link.Log);
+        TargetLink.WaitFor(delegate { return m_link.Log.Contains("run application"); });
         manager.Disconnect();
     }
 
@@ -155,7 +165,7 @@ public class DeviceTests : IClassFixture<TargetLink>
     }
 
     [Fact]
-    public void ProgramRefusesBadFilesWithoutWriting()
+    public void ProgramRefusesBadFilesAndReportsATargetThatStopsAnswering()
     {
         BootManager manager = Connect();
         string unknown = Path.Combine(Path.GetTempPath(), "fw.txt");
@@ -173,6 +183,13 @@ public class DeviceTests : IClassFixture<TargetLink>
         }
         Assert.DoesNotContain("write", m_link.Log.Substring(before));
         Assert.DoesNotContain("status", m_link.Log.Substring(before));
+
+        // The target found above, then nothing answers the writes: the failure is shown
+        using (TargetLink silent = new TargetLink(1, false))
+        {
+            manager.ChangeSerialPort(silent.Port, 115200);
+            Program(manager, WriteHexFile("silent.hex"));
+        }
         manager.Disconnect();
     }
 }

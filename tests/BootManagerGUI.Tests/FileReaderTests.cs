@@ -54,6 +54,14 @@ public class FileReaderTests
             ":10000000000102030405060708090A0B0C0D0E0F78",
             ":05001000101112131491",
             ":00000001FF"), 8));
+        // Blank lines are skipped, and segment 0x0001 puts the next record at 0x10
+        AssertBlocks(new HexFileReader(WriteFile(".hex",
+            ":10000000000102030405060708090A0B0C0D0E0F78\r",
+            "\r",
+            "",
+            ":020000020001FB",
+            ":050000001011121314A1",
+            ":00000001FF"), 8));
     }
 
     [Fact]
@@ -71,6 +79,47 @@ public class FileReaderTests
             "S1130000000102030405060708090A0B0C0D0E0F74",
             "S108001010111213148D",
             "S9030000FC"), 8));
+        // A lone '\r' line is skipped, and a file with no termination record ends with the file
+        AssertBlocks(new SrecFileReader(WriteFile(".srec",
+            "S1130000000102030405060708090A0B0C0D0E0F74",
+            "\r",
+            "S108001010111213148D"), 8));
+    }
+
+    [Fact]
+    public void SrecReaderTakesLongRecordsAndRefusesACutOne()
+    {
+        string record = "S1670000";
+        int sum = 0x67;
+        for (int i = 0; i < 100; i++)
+        {
+            record += string.Format("{0:X2}", i);
+            sum += i;
+        }
+        SrecFileReader reader = new SrecFileReader(WriteFile(".srec", record + string.Format("{0:X2}", ~sum & 0xFF), "S9030000FC"), 128);
+        Assert.True(reader.Open());
+        byte[] block = reader.GetBlock();
+        Assert.Equal(100, block.Length);
+        Assert.Equal(99, block[99]);
+
+        Assert.False(new SrecFileReader(WriteFile(".srec",
+            "S1130000000102030405060708090A0B0C0D0E0F74",
+            "S108001010111213",
+            "S9030000FC"), 8).Open());
+    }
+
+    [Fact]
+    public void SrecConverterPlacesRecordsFromTheStartAddress()
+    {
+        Srec2Bin converter = new Srec2Bin();
+        converter.SetStartAddress(0xA00000);
+        byte[] data = null;
+        int count = 0;
+        string details = "";
+        Assert.True(converter.Convert(WriteFile(".srec",
+            "S214A00000000102030405060708090A0B0C0D0E0FD3",
+            "S9030000FC"), ref data, ref count, ref details));
+        Assert.Equal(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 }, data);
     }
 
     [Fact]

@@ -21,7 +21,7 @@ public class TargetLink : IDisposable
     }
 
     // With no target, nothing answers on the link
-    internal TargetLink(byte targetId, bool withTarget)
+    internal TargetLink(byte targetId, bool withTarget, byte version = 1)
     {
         string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         Directory.CreateDirectory(dir);
@@ -32,7 +32,7 @@ public class TargetLink : IDisposable
         if (withTarget)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono",
-                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TargetStub.exe") + " " + targetPort + " " + targetId);
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TargetStub.exe") + " " + targetPort + " " + targetId + " " + version);
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             m_target = Process.Start(info);
