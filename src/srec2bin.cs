@@ -185,17 +185,14 @@ class Srec2Bin
                             CHECK = 1;
                             break;
 
-                        // A line with no record on it, such as a lone '\r', is skipped.
-                        case 0:
-                            break;
-
+                        // Only a line with no record on it, such as a lone '\r', gets here: it is
+                        // skipped.
                         default:
-                            CHECK = 1;
                             break;
                     }
                 }
             }
-        } while (CHECK == 0 && result != 0 && srecValid != false && BinReaderIn.BaseStream.Position < BinReaderIn.BaseStream.Length);
+        } while (CHECK == 0 && result != 0 && srecValid != false && BinReaderIn.BaseStream.Position != BinReaderIn.BaseStream.Length);
 
 
   //Close file on completion
