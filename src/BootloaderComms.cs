@@ -52,7 +52,7 @@ class BootloaderComms
             // answer to this one.
             m_comms.FlushBuffer();
             m_comms.SendByte(STX);     //STX
-            m_comms.SendByte(0x01);    //ACK
+            m_comms.SendByte((byte)Requests.Ack);    //ACK
             m_comms.SendByte(0xFE);    //Checksum
 
             return true;
@@ -69,7 +69,7 @@ class BootloaderComms
         {
             m_comms.FlushBuffer();
             m_comms.SendByte(STX);     //STX
-            m_comms.SendByte(0x11);    //Start Application
+            m_comms.SendByte((byte)Requests.StartApplication);    //Start Application
             m_comms.SendByte(0xEE);    //Checksum
 
             return WaitForACKResponse(timeout);
@@ -86,7 +86,7 @@ class BootloaderComms
         {
             m_comms.FlushBuffer();
             m_comms.SendByte(STX);     //STX
-            m_comms.SendByte(0x10);    //Run Bootloader
+            m_comms.SendByte((byte)Requests.Bootloader);    //Run Bootloader
             m_comms.SendByte(0xEF);    //Checksum
 
             return true;
@@ -103,7 +103,7 @@ class BootloaderComms
         {
             m_comms.FlushBuffer();
             m_comms.SendByte(STX);  //STX
-            m_comms.SendByte(0x03); //Version request
+            m_comms.SendByte((byte)Requests.Version); //Version request
             m_comms.SendByte(0xFC); //Checksum
 
             return true;
@@ -120,7 +120,7 @@ class BootloaderComms
         {
             m_comms.FlushBuffer();
             m_comms.SendByte(STX);      //STX
-            m_comms.SendByte(0x24);     //Status Block read
+            m_comms.SendByte((byte)Requests.ReadStatus);     //Status Block read
             m_comms.SendByte(0xDB);     //Checksum
 
             return true;
@@ -139,24 +139,24 @@ class BootloaderComms
         {
             m_comms.FlushBuffer();
             m_comms.SendByte(STX);      //STX
-            m_comms.SendByte(0x26);     //Status Block write
+            m_comms.SendByte((byte)Requests.WriteStatus);     //Status Block write
             m_comms.SendByte(0x00);     //MSB Length
             m_comms.SendByte(0x1F);     //LSB Length
-            byte checksum;
+            byte flag;
             if (programmed)             //Device is programmed
             {
-                checksum = 1;
+                flag = 1;
                 m_comms.SendByte(0x01);
             }
             else                        //Device is virgin
             {
                 m_comms.SendByte(0x00);
-                checksum = 0;
+                flag = 0;
             }
             // The sum starts with the command byte and the flag. The length bytes are left out,
             // and 0x00 adds nothing anyway.
-            byte data = 0x26;
-            data += checksum;
+            byte checksum = (byte)Requests.WriteStatus;
+            checksum += flag;
             //Now Send text
             char[] chary = text.ToCharArray();
             for (int x = 0; x < 30; x++)   //Length of default string
@@ -164,17 +164,16 @@ class BootloaderComms
 
                 if (x >= chary.Length)  //Send remaining bytes with zero pad  (text is less than 30 bytes in length)
                 {
-                    m_comms.SendByte((byte)0);  //Pad
-                    data += 0;
+                    m_comms.SendByte(0);  //Pad
                 }
                 else                    //Send bytes with data from the text
                 {
                     m_comms.SendByte((byte)chary[x]);  //Data
-                    data += (byte)chary[x];
+                    checksum += (byte)chary[x];
                 }
             }
             //Now Send Checksum
-            m_comms.SendByte((byte)(0xFF - data));      //Now Send CRC
+            m_comms.SendByte((byte)(0xFF - checksum));      //Now Send CRC
 
             return WaitForACKResponse(timeout);         //Wait for ACK, if required....
         }
@@ -199,11 +198,11 @@ class BootloaderComms
             if (m_comms.GetData(ref data, 5, timeout))      //Attempt to get 5 Bytes If it came back quick enough
             {
                 if (data[0] != STX) { valid = false; }      //Packet Header
-                if (data[1] != 0x04) { valid = false; }     //Result Code for version
+                if (data[1] != (byte)Responses.Version) { valid = false; }     //Result Code for version
                 version = data[2];                          //Get Version
                 target = data[3];                           //Get Target
                 //Do Checsum
-                if (data[4] != (byte)(0xFF - 4 - version - target)) { valid = false; }
+                if (data[4] != (byte)(0xFF - (byte)Responses.Version - version - target)) { valid = false; }
 
                 return valid;
             }
@@ -225,7 +224,7 @@ class BootloaderComms
             if (m_comms.GetData(ref data, 34, timeout))      //Attempt to get 32 Bytes + 2 byte wrapper If it came back quick enough
             {
                 if (data[0] != STX) { valid = false; }      //Packet Header
-                if (data[1] != 0x25) { valid = false; }     //Result Code for status read
+                if (data[1] != (byte)Responses.ReadStatus) { valid = false; }     //Result Code for status read
                 if (data[2] == 0x01) { programmed = true; } //Get Programmed status
                 else { programmed = false; }
 
@@ -267,7 +266,7 @@ class BootloaderComms
                 bool valid = true;
 
                 if (response[0] != STX) { valid = false; }
-                if (response[1] != 0x02) { valid = false; }
+                if (response[1] != (byte)Responses.Ack) { valid = false; }
                 if (response[2] != 0xFD) { valid = false; }
 
                 return valid;
@@ -290,7 +289,7 @@ class BootloaderComms
         {
             m_comms.FlushBuffer();
             m_comms.SendByte(STX);      //STX
-            m_comms.SendByte(0x20);     //Write Request
+            m_comms.SendByte((byte)Requests.Write);     //Write Request
             ushort count = (ushort)(data.Length + 4); //Length Field
             m_comms.SendByte((byte)(count >> 8));     //Length MSB byte
             m_comms.SendByte((byte)count);            //Length LSB byte
@@ -302,8 +301,7 @@ class BootloaderComms
             m_comms.SendByte((byte)(address & 0xFF));//Append Address
             // The length bytes are left out of the checksum, but the command and address bytes are
             // included.
-            byte checksum = 0x00;
-            checksum = 0x20;
+            byte checksum = (byte)Requests.Write;
             checksum += (byte)(address >> 24);
             checksum += (byte)(address >> 16);
             checksum += (byte)(address >> 8);
@@ -342,7 +340,7 @@ class BootloaderComms
             //Send Request
             m_comms.FlushBuffer();
             m_comms.SendByte(STX);      //STX
-            m_comms.SendByte(0x21);     //Read Request
+            m_comms.SendByte((byte)Requests.Read);     //Read Request
             // Length 5 covers the 4 address bytes plus the 1 word count byte.
             m_comms.SendByte(0x00);     //Length Field - MSB
             m_comms.SendByte(0x05);     //Length Field - LSB
@@ -351,8 +349,7 @@ class BootloaderComms
             m_comms.SendByte((byte)(address >> 8));  //Append Address
             m_comms.SendByte((byte)(address & 0xFF));//Append Address
             m_comms.SendByte(length);
-            byte checksum = 0x00;
-            checksum = 0x21;
+            byte checksum = (byte)Requests.Read;
             checksum += (byte)(address >> 24);
             checksum += (byte)(address >> 16);
             checksum += (byte)(address >> 8);

@@ -90,7 +90,7 @@ namespace BootManagerGUI
                 // other traffic, and a failed SendByte does not change the result.
                 for (int cnt = 0; cnt < 260; cnt++)
                 {
-                    m_comms.SendByte(241);
+                    m_comms.SendByte(BootloaderComms.STX);
                 }
             }
             return res;
