@@ -158,18 +158,18 @@ class BootloaderComms
             byte checksum = (byte)Requests.WriteStatus;
             checksum += flag;
             //Now Send text
-            char[] chary = text.ToCharArray();
+            char[] chars = text.ToCharArray();
             for (int x = 0; x < 30; x++)   //Length of default string
             {
 
-                if (x >= chary.Length)  //Send remaining bytes with zero pad  (text is less than 30 bytes in length)
+                if (x >= chars.Length)  //Send remaining bytes with zero pad  (text is less than 30 bytes in length)
                 {
                     m_comms.SendByte(0);  //Pad
                 }
                 else                    //Send bytes with data from the text
                 {
-                    m_comms.SendByte((byte)chary[x]);  //Data
-                    checksum += (byte)chary[x];
+                    m_comms.SendByte((byte)chars[x]);  //Data
+                    checksum += (byte)chars[x];
                 }
             }
             //Now Send Checksum
@@ -229,19 +229,19 @@ class BootloaderComms
                 else { programmed = false; }
 
 #region convert response to text
-                char[] charat = new char[30];
+                char[] chars = new char[30];
                 // Unlike the request side, the sum here includes the response code 0x25.
                 byte checksum = data[1];
                 checksum += data[2];
                 for (int x = 0; x < 30; x++)
                 {
                     checksum += data[x+3];
-                    charat[x] = (char)data[x + 3];
+                    chars[x] = (char)data[x + 3];
                 }
 #endregion
                 //Do Checsum
                 if (data[33] != (0xFF - checksum)) { valid = false; }
-                text = new string(charat);  //Convert to a string
+                text = new string(chars);  //Convert to a string
 
                 return valid;
             }

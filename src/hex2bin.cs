@@ -24,7 +24,7 @@ class Hex2Bin
   const int LINEAR_ADDRESS = 1;
   const int SEGMENTED_ADDRESS = 2;
 
-    #region Temp_Memeber Attributes
+    #region Member Attributes
     private bool m_useStartAddress;
     private uint m_startAddress;
     private bool m_verifyChecksum;
@@ -71,7 +71,7 @@ class Hex2Bin
         char[] currentLine;
         bool csum_invalid = false;
 
-        uint high_water_mark;           //Lowest memory address written
+        uint lowest_address;            //Lowest memory address written
         uint highest_address;           //Highest memory address written
         uint address, offset, length, normal_address, record_type, end_address;
         uint ext_addr_law = 0;			//Linear address 
@@ -85,7 +85,7 @@ class Hex2Bin
             memory[x] = 0xFF;
 
 //===
-        high_water_mark = MEMORY_SIZE - 1;
+        lowest_address = MEMORY_SIZE - 1;
         highest_address = 0;
 
         byte[] line = new byte[MAX_LINE_SIZE];
@@ -152,9 +152,9 @@ class Hex2Bin
                     if ((address + length) <= MEMORY_SIZE)
                      //Data doesn't lie outside memory.
                     {
-                        if (address < high_water_mark)    //Track the lowest memory address
+                        if (address < lowest_address)    //Track the lowest memory address
                         {
-                            high_water_mark = address;
+                            lowest_address = address;
                         }
                         end_address = address + length - 1;    //Last address of the data record 
 
@@ -243,7 +243,7 @@ class Hex2Bin
 
         // Overrides the computed lowest address. The output then starts at m_startAddress even if
         // data lies below it.
-        if (m_useStartAddress) { high_water_mark = m_startAddress; }
+        if (m_useStartAddress) { lowest_address = m_startAddress; }
         
         //Close Files
         BinReaderIn.Close();
@@ -252,14 +252,14 @@ class Hex2Bin
         if (csum_invalid == true && m_verifyChecksum)   //EARLY EXIT CONVERTER
             return null;
 
-        if (highest_address < high_water_mark)  //No data at or above the start
+        if (highest_address < lowest_address)  //No data at or above the start
             return null;
 
         //Calculate Size of new byte array
-        byte[] data = new byte[(int)(highest_address - high_water_mark) + 1];
+        byte[] data = new byte[(int)(highest_address - lowest_address) + 1];
         for (int z = 0; z < data.Length; z++)
         {
-            data[z] = memory[(int)high_water_mark + z];
+            data[z] = memory[(int)lowest_address + z];
         }
         return data;
     }
@@ -321,12 +321,12 @@ class Hex2Bin
 
     private byte[] ToByteArray(char[] data)
     {
-        byte[] chary = new byte[data.Length];
-        for (int x = 0; x < chary.Length; x++)
+        byte[] bytes = new byte[data.Length];
+        for (int x = 0; x < bytes.Length; x++)
         {
-            chary[x] = (byte)data[x];
+            bytes[x] = (byte)data[x];
         }
-        return chary;
+        return bytes;
     }
 
     private char[] ReadLine(BinaryReader br)

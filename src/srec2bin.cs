@@ -125,7 +125,7 @@ class Srec2Bin
 
 
     //Begin conversion loop
-        int CHECK = 0;       //Set when error was encountered in srec2bin loop or all done
+        int endRecordRead = 0;       //Set when the termination record is read
         // Starting at 1 lets the loop run its first pass. A parse failure sets it to 0 and ends
         // the loop.
         int result = 1;
@@ -182,7 +182,7 @@ class Srec2Bin
                         // A termination record (S7/S8/S9) ends the conversion. Any record after it
                         // is never read.
                         case CHK_TFR_ADR:
-                            CHECK = 1;
+                            endRecordRead = 1;
                             break;
 
                         // Only a line with no record on it, such as a lone '\r', gets here: it is
@@ -192,7 +192,7 @@ class Srec2Bin
                     }
                 }
             }
-        } while (CHECK == 0 && result != 0 && srecValid != false && BinReaderIn.BaseStream.Position != BinReaderIn.BaseStream.Length);
+        } while (endRecordRead == 0 && result != 0 && srecValid != false && BinReaderIn.BaseStream.Position != BinReaderIn.BaseStream.Length);
 
 
   //Close file on completion
