@@ -202,7 +202,7 @@ class Hex2Bin
                     }
                     if (ext_addr_rec == SEGMENTED_ADDRESS)
                     { 
-                        ext_addr_seg = (uint)BytesToHex(line, 0, 4);
+                        ext_addr_seg = BytesToHex(line, 0, 4);
                         value = (byte)BytesToHex(line, 0 + 4, 2);
                         address = (ext_addr_seg << 4);
                         checksum += (byte)(ext_addr_seg >> 8);
@@ -301,7 +301,7 @@ class Hex2Bin
             temp = "";
             for (int x = 0; x < (input.Length - start); x++)
             {
-                temp += ((char)input[start + x]).ToString();
+                temp += input[start + x].ToString();
             }
             return uint.Parse(temp, System.Globalization.NumberStyles.HexNumber);
         }

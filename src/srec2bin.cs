@@ -175,7 +175,7 @@ class Srec2Bin
 
 
                                 if (m_lowestAddress > load_addr) { m_lowestAddress = load_addr; }
-                                if ((load_addr + index) > m_highestAddress) { m_highestAddress = (uint)(load_addr + (uint)index); }
+                                if ((load_addr + index) > m_highestAddress) { m_highestAddress = load_addr + (uint)index; }
                             }
                             break;
 
@@ -215,7 +215,7 @@ class Srec2Bin
         data = new byte[byteCount];
         for (int x = 0; x < byteCount; x++)
         {
-            data[x] = m_MemoryFile[(uint)(m_lowestAddress - m_startAddress) + x];
+            data[x] = m_MemoryFile[m_lowestAddress - m_startAddress + x];
         }
         failDetails = "None";
         return true;
@@ -527,7 +527,7 @@ class Srec2Bin
             ch &= (char)0xDF;
 
             if ((ch >= 'A') && (ch <= 'F'))
-                digit = (byte)(ch - (int)'A' + 10);
+                digit = (byte)(ch - 'A' + 10);
             else
                 ok = 0;
         }

@@ -578,7 +578,7 @@ namespace BootManagerGUI
                             totalRetries = 0;
 
                             // update progress
-                            int progressPercent = (int)((double)((double)(currentAddress - m_currentTarget.StartAddress) / (double)bytesToRead) * 100);
+                            int progressPercent = (int)((double)(currentAddress - m_currentTarget.StartAddress) / bytesToRead * 100);
 
                             if (progressPercent <= 100)
                             {
