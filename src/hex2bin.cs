@@ -203,8 +203,7 @@ class Hex2Bin
                     if (ext_addr_rec == SEGMENTED_ADDRESS)
                     { 
                         ext_addr_seg = BytesToHex(line, 0, 4);
-                        value = (byte)BytesToHex(line, 0 + 4, 2);
-                        address = (ext_addr_seg << 4);
+                        value = (byte)BytesToHex(line, 4, 2);
                         checksum += (byte)(ext_addr_seg >> 8);
                         checksum += (byte)(ext_addr_seg & 0xFF);
                         checksum += (byte)value;
@@ -223,7 +222,6 @@ class Hex2Bin
                     { 
                         ext_addr_law = BytesToHex(line, line_index, 4);
                         value = (byte)BytesToHex(line, line_index + 4, 2);
-                        address = ((ext_addr_law << 16) & ADDRESS_MASK);
                         checksum += (byte)(ext_addr_law >> 8);
                         checksum += (byte)(ext_addr_law & 0xFF);
                         checksum += (byte)value;
