@@ -460,8 +460,10 @@ namespace BootManagerGUI
                         }
                     }
 
+                    programSuccess = blockRetries < retryCounter;
+
                     // write the new status information to the targets EEPROM
-                    if (blockRetries < retryCounter && !m_bootloaderComms.SendStatusWrite(true, new FileInfo(m_filename).Name, 1000))
+                    if (programSuccess && !m_bootloaderComms.SendStatusWrite(true, new FileInfo(m_filename).Name, 1000))
                     {
                         MessageBox.Show("Could not update EEPROM status block",
                                         "Firmware Download",
@@ -470,8 +472,6 @@ namespace BootManagerGUI
                         m_progBarCallback(0);
                         return false;
                     }
-
-                    programSuccess = blockRetries < retryCounter;
                 }
                 else
                 {
